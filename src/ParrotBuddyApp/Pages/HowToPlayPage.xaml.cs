@@ -1,0 +1,10 @@
+namespace ParrotBuddyApp.Pages;
+
+public partial class HowToPlayPage : ContentPage
+{
+    public HowToPlayPage()
+    {
+        // Loads the static XAML instructions; the page has no behaviour of its own.
+        InitializeComponent();
+    }
+}
