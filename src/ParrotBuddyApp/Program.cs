@@ -66,6 +66,8 @@ namespace ParrotBuddyApp
                     fonts.AddFont("OpenSans-Regular.ttf", "OpenSansRegular");
                     fonts.AddFont("OpenSans-Semibold.ttf", "OpenSansSemibold");
                 });
+            builder.Services.AddSingleton<global::ParrotBuddyApp.Audio.IPcmCapture, global::ParrotBuddyApp.Platforms.Windows.WindowsPcmCapture>();
+            builder.Services.AddSingleton<global::ParrotBuddyApp.Audio.IPcmPlayback, global::ParrotBuddyApp.Platforms.Windows.WindowsPcmPlayback>();
 
             return builder.Build();
         }
