@@ -65,10 +65,10 @@ public class VoiceEngineTests
     [Fact]
     public void The_parrot_does_not_record_itself_talking_back()
     {
-        // Play starts at 1.7 s and lasts 0.67 s; the second burst falls inside it.
-        var (_, speaker) = Run([.. Tone(1), .. Silence(0.8), .. Tone(0.3), .. Silence(3)], 6);
+        // Play starts at 3.7 s and lasts 2 s; the second burst and the pause after it fall inside it.
+        var (_, speaker) = Run([.. Tone(3), .. Silence(0.8), .. Tone(0.3), .. Silence(4)], 8);
 
-        Assert.Equal(Rate * 2 / 3, Assert.Single(speaker.Replies).Count);
+        Assert.Equal(Rate * 2, Assert.Single(speaker.Replies).Count);
     }
 
     [Fact]
