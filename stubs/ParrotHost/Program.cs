@@ -60,7 +60,7 @@ for (int step = 1; ; step++)
     if (status.Text != shown) Console.WriteLine($"{time:0.00}s  {shown = status.Text}");
     for (; replies < host.Speaker.Replies.Count; replies++)
         Console.WriteLine($"{time:0.00}s  reply {replies + 1} starts");
-    if (time >= voiceEnd + 2 && shown == "Listening..." && host.Speaker.Replies.Count == replies) break;
+    if (time >= voiceEnd + 2 && shown == "Listening...") break;
 }
 
 using (var writer = new WaveFileWriter(args[1], new WaveFormat(22050, 16, 1)))
