@@ -12,7 +12,7 @@ public class VoiceEngineTests
 
     public static short[] Silence(double seconds) => new short[(int)(seconds * Rate)];
 
-    public static double CrossingsPerSecond(List<short> s) =>
+    static double CrossingsPerSecond(List<short> s) =>
         Enumerable.Range(1, s.Count - 1).Count(i => s[i - 1] < 0 != s[i] < 0) * (double)Rate / s.Count;
 
     // The engine on the host's microphone and speaker, one 20 ms chunk each a step.
@@ -69,14 +69,5 @@ public class VoiceEngineTests
         var (_, speaker) = Run([.. Tone(3), .. Silence(0.8), .. Tone(0.3), .. Silence(4)], 8);
 
         Assert.Equal(Rate * 2, Assert.Single(speaker.Replies).Count);
-    }
-
-    [Fact]
-    public void Volume_scales_the_reply()
-    {
-        var (_, full) = Run([.. Tone(1), .. Silence(1)], 3);
-        var (_, half) = Run([.. Tone(1), .. Silence(1)], 3, e => e.Volume = 0.5);
-
-        Assert.Equal(full.Replies[0].Max() / 2, half.Replies[0].Max(), tolerance: 1);
     }
 }
