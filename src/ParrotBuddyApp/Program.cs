@@ -1,13 +1,13 @@
-using System.Runtime.CompilerServices;
-using SkiaSharp;
-using System.Runtime.InteropServices.ComTypes;
 using Microsoft.Maui.Controls.Hosting;
 using Microsoft.Maui.Hosting;
+using ParrotBuddyApp.Audio;
+using ParrotBuddyApp.Pages;
+using ParrotBuddyApp.Platforms.Windows;
 using SkiaSharp.Views.Maui.Controls.Hosting;
 
 namespace ParrotBuddyApp
 {
-    public partial class App : global::Microsoft.Maui.Controls.Application
+    public partial class App : Application
     {
         public App()
         {
@@ -16,17 +16,17 @@ namespace ParrotBuddyApp
             InitializeComponent();
         }
 
-        protected override global::Microsoft.Maui.Controls.Window CreateWindow(global::Microsoft.Maui.IActivationState activationState)
+        protected override Window CreateWindow(IActivationState activationState)
         {
-            var shell = new global::Microsoft.Maui.Controls.NavigationPage(new global::ParrotBuddyApp.Pages.MainPage())
+            var shell = new NavigationPage(new MainPage())
             {
                 // These hard-coded colours repeat PageBackground and SecondaryText from
                 // Colors.xaml, so a theme change must edit both places.
-                BarBackgroundColor = global::Microsoft.Maui.Graphics.Color.FromArgb("#2A1840"),
-                BarTextColor = global::Microsoft.Maui.Graphics.Color.FromArgb("#FFD166"),
+                BarBackgroundColor = Color.FromArgb("#2A1840"),
+                BarTextColor = Color.FromArgb("#FFD166"),
             };
 
-            return new global::Microsoft.Maui.Controls.Window(shell)
+            return new Window(shell)
             {
                 Title = "Parrot Buddy",
                 Width = 900,
@@ -40,7 +40,7 @@ namespace ParrotBuddyApp
 
 namespace ParrotBuddyApp
 {
-    public partial class AppShell : global::Microsoft.Maui.Controls.Shell
+    public partial class AppShell : Shell
     {
         public AppShell()
         {
@@ -53,11 +53,11 @@ namespace ParrotBuddyApp
 {
     public static class MauiProgram
     {
-        public static global::Microsoft.Maui.Hosting.MauiApp CreateMauiApp()
+        public static MauiApp CreateMauiApp()
         {
-            var builder = global::Microsoft.Maui.Hosting.MauiApp.CreateBuilder();
+            var builder = MauiApp.CreateBuilder();
             builder
-                .UseMauiApp<global::ParrotBuddyApp.App>()
+                .UseMauiApp<App>()
                 .UseSkiaSharp()
                 .ConfigureFonts(fonts =>
                 {
@@ -66,8 +66,8 @@ namespace ParrotBuddyApp
                     fonts.AddFont("OpenSans-Regular.ttf", "OpenSansRegular");
                     fonts.AddFont("OpenSans-Semibold.ttf", "OpenSansSemibold");
                 });
-            builder.Services.AddSingleton<global::ParrotBuddyApp.Audio.IPcmCapture, global::ParrotBuddyApp.Platforms.Windows.WindowsPcmCapture>();
-            builder.Services.AddSingleton<global::ParrotBuddyApp.Audio.IPcmPlayback, global::ParrotBuddyApp.Platforms.Windows.WindowsPcmPlayback>();
+            builder.Services.AddSingleton<IPcmCapture, WindowsPcmCapture>();
+            builder.Services.AddSingleton<IPcmPlayback, WindowsPcmPlayback>();
 
             return builder.Build();
         }
