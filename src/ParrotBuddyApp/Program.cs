@@ -18,7 +18,7 @@ namespace ParrotBuddyApp
 
         protected override Window CreateWindow(IActivationState activationState)
         {
-            var shell = new NavigationPage(new MainPage())
+            var navigationPage = new NavigationPage(new MainPage())
             {
                 // These hard-coded colours repeat PageBackground and SecondaryText from
                 // Colors.xaml, so a theme change must edit both places.
@@ -26,7 +26,7 @@ namespace ParrotBuddyApp
                 BarTextColor = Color.FromArgb("#FFD166"),
             };
 
-            return new Window(shell)
+            return new Window(navigationPage)
             {
                 Title = "Parrot Buddy",
                 Width = 900,
