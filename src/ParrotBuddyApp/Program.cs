@@ -20,10 +20,8 @@ namespace ParrotBuddyApp
         {
             var navigationPage = new NavigationPage(new MainPage())
             {
-                // These hard-coded colours repeat PageBackground and SecondaryText from
-                // Colors.xaml, so a theme change must edit both places.
-                BarBackgroundColor = Color.FromArgb("#2A1840"),
-                BarTextColor = Color.FromArgb("#FFD166"),
+                BarBackgroundColor = (Color)Resources["PageBackground"],
+                BarTextColor = (Color)Resources["SecondaryText"],
             };
 
             return new Window(navigationPage)
