@@ -63,7 +63,6 @@ public sealed class WindowsPcmPlayback : IPcmPlayback
                 int want = Math.Min(_scratch.Length, needed - produced);
                 Array.Clear(_scratch, 0, want);
                 var chunk = want == _scratch.Length ? _scratch : new short[want];
-                if (chunk == _scratch) Array.Clear(chunk, 0, want);
 
                 int got = _pull(chunk);
                 if (got <= 0)
