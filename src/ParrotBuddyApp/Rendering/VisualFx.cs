@@ -111,11 +111,11 @@ public sealed class VisualFx
         if (engine.State != VoiceState.Record && engine.State != VoiceState.Play && level < 0.08f)
             return;
 
-        int n = engine.CurrentEffect >= Effects.FunnyMonster ? 2 : 0;
-        int base_n = 3 + n;
+        int extraRings = engine.CurrentEffect >= Effects.FunnyMonster ? 2 : 0;
+        int ringCount = 3 + extraRings;
 
         using var ring = new SKPaint { IsAntialias = true, Style = SKPaintStyle.Stroke };
-        for (int i = 0; i < base_n; i++)
+        for (int i = 0; i < ringCount; i++)
         {
             // Phase runs 0 to 1, so each ring grows outward and fades, then restarts small.
             float phase = (float)((time * (1.4 + i * 0.35) + i * 0.4) % 1.0);
