@@ -40,7 +40,7 @@ public sealed class VisualFx
         // The chance per frame is dt*18, about 18 sparks a second while recording or playing.
         if ((engine.State == VoiceState.Record || engine.State == VoiceState.Play) &&
             _rng.NextDouble() < dt * 18)
-            SpawnSpark(engine);
+            SpawnSpark();
 
         // Iterates backwards so RemoveAt does not skip the next spark; structs must be written
         // back.
@@ -55,7 +55,7 @@ public sealed class VisualFx
         }
     }
 
-    public void Draw(SKCanvas canvas, SKRect dest, VoiceEngine engine, double time, SKPaint paint = null)
+    public void Draw(SKCanvas canvas, SKRect dest, VoiceEngine engine, double time)
     {
         float cx = dest.MidX, cy = dest.MidY;
         float radius = Math.Min(dest.Width, dest.Height) * 0.42f;
@@ -148,7 +148,7 @@ public sealed class VisualFx
             SpawnSparkCore(0.5f, 0.48f, 180);
     }
 
-    void SpawnSpark(VoiceEngine engine)
+    void SpawnSpark()
     {
         float x = 0.5f + (float)(_rng.NextDouble() * 0.16 - 0.08);
         SpawnSparkCore(x, 0.42f, 90);
